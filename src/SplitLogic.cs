@@ -39,8 +39,8 @@ namespace ItemSplitter
             int largest = amounts[0];
             int smallest = amounts[amounts.Length - 1];
             return largest == smallest
-                ? $"{count} stacks of {largest}"
-                : $"{count} stacks of {smallest}-{largest}";
+                ? $"{amounts.Length} stacks of {largest}"
+                : $"{amounts.Length} stacks of {smallest}-{largest}";
         }
 
         public static bool CanSplit(ItemDrop.ItemData item)
