@@ -77,13 +77,13 @@ namespace ItemSplitter
 
             var plan = new SharePlan { ContainerKey = KeyOf(chest), Player = Player.m_localPlayer, People = people };
             int left = 0;
-            foreach (var group in container.GetAllItems().GroupBy(i => (i.m_shared.m_name, i.m_quality)))
+            foreach (var group in container.GetAllItems().GroupBy(i => (Name: i.m_shared.m_name, Quality: i.m_quality)))
             {
                 // Integer division of the group's total across all its stacks: 7 wood among 3
                 // people gives 2, while 2 wood gives 0 and that type is left.
                 int share = group.Sum(i => i.m_stack) / people;
                 if (share == 0) { left++; continue; }
-                plan.Owed.Add(new OwedItem { Name = group.Key.Item1, Quality = group.Key.Item2, DisplayName = Localize(group.Key.Item1), Amount = share });
+                plan.Owed.Add(new OwedItem { Name = group.Key.Name, Quality = group.Key.Quality, DisplayName = Localize(group.Key.Name), Amount = share });
             }
             // Any earlier plan is dropped here, even when nothing turns out to be owed.
             Active = plan;
@@ -114,7 +114,7 @@ namespace ItemSplitter
 
         private static string Take(SharePlan plan, Inventory container, Inventory player)
         {
-            var gone = new List<(string, int)>();
+            var gone = new List<(string Name, int Amount)>();
             int taken = 0;
 
             foreach (OwedItem owed in plan.Owed)
@@ -215,9 +215,9 @@ namespace ItemSplitter
             return inventory.GetAllItems().Where(i => i.m_shared.m_name == like.m_shared.m_name && i.m_quality == like.m_quality).Sum(i => i.m_stack);
         }
 
-        private static string Describe(List<(string, int)> items)
+        private static string Describe(List<(string Name, int Amount)> items)
         {
-            string names = string.Join(", ", items.Take(MaxNamesInMessage).Select(i => $"{i.Item2} {i.Item1}"));
+            string names = string.Join(", ", items.Take(MaxNamesInMessage).Select(i => $"{i.Amount} {i.Name}"));
             int extra = items.Count - MaxNamesInMessage;
             return extra > 0 ? $"{names} and {extra} more" : names;
         }
