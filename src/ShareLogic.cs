@@ -13,7 +13,7 @@ using System.Linq;
 namespace ItemSplitter
 {
     // "Take 1/N" under a chest panel: every item type in the chest counts for
-    // an equal share for each of N people, and N-1 of those shares are taken.
+    // an equal share for each of N people, and one of those shares is taken.
     // What has been taken is remembered per chest, so pressing the button
     // again hands over what the inventory had no room for.
     internal static class ShareLogic
@@ -68,7 +68,7 @@ namespace ItemSplitter
         }
 
         // "Take 1/N": every item type in the chest counts for an equal share
-        // for each of N people; N-1 of those shares are taken. Item types with
+        // for each of N people; one of those shares is taken. Item types with
         // fewer than N among them are left alone.
         public static string StartShare(Container chest, Inventory player, int people)
         {
